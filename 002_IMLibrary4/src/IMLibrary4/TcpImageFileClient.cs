@@ -167,6 +167,7 @@ namespace IMLibrary4
         private void TCPClient_Connected(object sender, EventArgs e)
         {
             Console.WriteLine("Connect Sucessfull.");
+            this.IsConnected = true;
 
             this.OnFileTransmitConnected();
 
@@ -281,6 +282,10 @@ namespace IMLibrary4
             if ((currLastBlockPos + this.mtu) > this.fileBlock.Length)
             {
                 this.buffer = new byte[this.fileBlock.Length - currLastBlockPos];
+            }
+            else
+            {
+                this.buffer = new byte[this.mtu];
             }
 
             Buffer.BlockCopy(this.fileBlock, (int)currLastBlockPos, this.buffer, 0, this.buffer.Length);

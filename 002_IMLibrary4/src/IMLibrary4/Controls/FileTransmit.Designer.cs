@@ -60,7 +60,7 @@ namespace IMLibrary4.Controls
             this.lblOfflineSend.Size = new System.Drawing.Size(77, 12);
             this.lblOfflineSend.TabIndex = 7;
             this.lblOfflineSend.TabStop = true;
-            this.lblOfflineSend.Text = "";
+            this.lblOfflineSend.Text = "发送离线文件";
             this.lblOfflineSend.Visible = false;
             // 
             // panel3
@@ -154,7 +154,7 @@ namespace IMLibrary4.Controls
             this.lblChangedName.Size = new System.Drawing.Size(53, 12);
             this.lblChangedName.TabIndex = 8;
             this.lblChangedName.TabStop = true;
-            this.lblChangedName.Text = "";
+            this.lblChangedName.Text = "下次接收";
             this.lblChangedName.Visible = false;
             // 
             // lblDown
@@ -166,7 +166,7 @@ namespace IMLibrary4.Controls
             this.lblDown.Size = new System.Drawing.Size(29, 12);
             this.lblDown.TabIndex = 5;
             this.lblDown.TabStop = true;
-            this.lblDown.Text = "";
+            this.lblDown.Text = "接收";
             // 
             // lblReceive
             // 
@@ -177,7 +177,7 @@ namespace IMLibrary4.Controls
             this.lblReceive.Size = new System.Drawing.Size(29, 12);
             this.lblReceive.TabIndex = 6;
             this.lblReceive.TabStop = true;
-            this.lblReceive.Text = "";
+            this.lblReceive.Text = "续传";
             this.lblReceive.Visible = false;
             // 
             // lblOpenFile
@@ -189,7 +189,7 @@ namespace IMLibrary4.Controls
             this.lblOpenFile.Size = new System.Drawing.Size(41, 12);
             this.lblOpenFile.TabIndex = 4;
             this.lblOpenFile.TabStop = true;
-            this.lblOpenFile.Text = "";
+            this.lblOpenFile.Text = "另存为";
             // 
             // lblCancel
             // 
@@ -200,7 +200,7 @@ namespace IMLibrary4.Controls
             this.lblCancel.Size = new System.Drawing.Size(29, 12);
             this.lblCancel.TabIndex = 3;
             this.lblCancel.TabStop = true;
-            this.lblCancel.Text = "";
+            this.lblCancel.Text = "取消";
             // 
             // FileTransmit
             // 
