@@ -66,6 +66,7 @@ namespace Stubs
                 while (true)
                 {
                     TcpClient client = listener.AcceptTcpClient();
+                    client.NoDelay = true;
                     new Thread(delegate() { Serve(client); }) { IsBackground = true }.Start();
                 }
             }

@@ -3,6 +3,9 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using Stubs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace IMLibrary4.Tests
 {

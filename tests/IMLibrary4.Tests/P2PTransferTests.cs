@@ -8,12 +8,6 @@ namespace IMLibrary4.Tests
 {
     public class P2PTransferTests
     {
-        static TFileInfo InfoOf(FileTransmitBase sender, string fullName)
-        {
-            TFileInfo s = sender.TFileInfo;
-            return new TFileInfo { Name = s.Name, Length = s.Length, MD5 = s.MD5, Extension = s.Extension, fullName = fullName };
-        }
-
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -23,7 +17,7 @@ namespace IMLibrary4.Tests
             IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"), relayOnly);
             string path = Helpers.RandomFile(dir, "b.bin", 600000);
             p2pFileClient sender = new p2pFileClient(ep, path);
-            p2pFileClient receiver = new p2pFileClient(ep, InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
             bool sent = false, received = false, connected = false, moving = false;
             sender.fileTransmitted += (s, e) => sent = true;
             receiver.fileTransmitted += (s, e) => received = true;

@@ -37,7 +37,7 @@ namespace IMLibrary4.Net.TCP
 
         private void Run(string host, int port)
         {
-            TcpClient client = new TcpClient();
+            TcpClient client = new TcpClient { NoDelay = true };
             try
             {
                 client.Connect(host, port);
