@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Net;
 using System.Windows.Forms;
 using IMLibrary4.Net;
@@ -29,6 +31,58 @@ namespace IMLibrary4.Tests
             Assert.True(connected && moving);
             Assert.Equal(relayOnly ? ConnectedType.Relay : ConnectedType.Answer, sender.connectedType);
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(dir, "copy.bin")));
+        }
+
+        static string CacheFile(string md5)
+        {
+            string cache = Path.Combine(Application.StartupPath, "cache");
+            Directory.CreateDirectory(cache);
+            return Path.Combine(cache, md5);
+        }
+
+        [Fact]
+        public void ReceiverResumesFromItsCacheFile()
+        {
+            string dir = Helpers.TempDir();
+            IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"));
+            string path = Helpers.RandomFile(dir, "c.bin", 600000);
+            p2pFileClient sender = new p2pFileClient(ep, path);
+            byte[] expected = File.ReadAllBytes(path);
+            expected[100] ^= 0xFF;
+            File.WriteAllBytes(CacheFile(sender.TFileInfo.MD5), expected.Take(250000).ToArray());
+            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            bool received = false;
+            receiver.fileTransmitted += (s, e) => received = true;
+            sender.Start(true);
+            receiver.Start(true);
+            Helpers.WaitFor(() => received, 60);
+            // The cached part was kept as it was (byte 100 differs), the rest came from the sender.
+            Assert.Equal(expected, File.ReadAllBytes(Path.Combine(dir, "copy.bin")));
+        }
+
+        [Fact]
+        public void ReceiverCancelKeepsWhatItHolds()
+        {
+            string dir = Helpers.TempDir();
+            IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"));
+            string path = Helpers.RandomFile(dir, "d.bin", 4000000);
+            p2pFileClient sender = new p2pFileClient(ep, path);
+            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            long at = -1;
+            bool received = false;
+            receiver.fileTransmitting += (s, e) => { if (at < 0) at = e.fileInfo.CurrLength; };
+            receiver.fileTransmitted += (s, e) => received = true;
+            sender.Start(true);
+            receiver.Start(false);
+            Helpers.WaitFor(() => at >= 0, 60);
+            receiver.CancelTransmit();
+            long cached = new FileInfo(CacheFile(sender.TFileInfo.MD5)).Length;
+            Thread.Sleep(2000);
+            Assert.InRange(cached, 1, 4000000 - 1);
+            Assert.Equal(cached, new FileInfo(CacheFile(sender.TFileInfo.MD5)).Length);
+            Assert.Equal(File.ReadAllBytes(path).Take((int)cached), File.ReadAllBytes(CacheFile(sender.TFileInfo.MD5)));
+            Assert.False(received || File.Exists(Path.Combine(dir, "copy.bin")));
+            File.Delete(CacheFile(sender.TFileInfo.MD5));
         }
     }
 }

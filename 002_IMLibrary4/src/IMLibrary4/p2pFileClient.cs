@@ -465,8 +465,8 @@ namespace IMLibrary4
             if (SList.Count > 0 && this.IsSend == false)
             {
                 WriteFile();
-                CloseSock();
             }
+            CloseSock();
 
             if (FS != null)
             {

@@ -60,6 +60,7 @@ namespace IMLibrary4.Controls
                 _tcpOfflineFileClient.to = _to;
                 if (value != null)
                 {
+                    this.TFileInfo = value.TFileInfo;
                     this.lblSize.Text = value.TFileInfo.LengthStr;
                     this.lblName.Text = value.TFileInfo.Name;
                     this.isSend = value.IsSend;
