@@ -23,6 +23,7 @@ namespace Stubs
         private UdpClient udp;
         private readonly Dictionary<string, List<IPEndPoint>> sessions = new Dictionary<string, List<IPEndPoint>>();
         private readonly Dictionary<IPEndPoint, string> localAddresses = new Dictionary<IPEndPoint, string>();
+        private readonly Dictionary<IPEndPoint, DateTime> lastHeard = new Dictionary<IPEndPoint, DateTime>();
         public int Port;
 
         public FileServer(string folder, bool relayOnly)
@@ -185,11 +186,13 @@ namespace Stubs
                 {
                     Send("YOU " + from.Address + " " + from.Port, from);
                     localAddresses[from] = words[3] + " " + words[4];
+                    lastHeard[from] = DateTime.Now;
                     if (ends == null)
                     {
                         if (!sessions.TryGetValue(words[2], out ends))
                             sessions[words[2]] = ends = new List<IPEndPoint>();
-                        if (ends.Count == 2)
+                        // An end waiting alone registers again and again: one that went quiet is gone.
+                        if (ends.Count == 2 || (ends.Count == 1 && DateTime.Now - lastHeard[ends[0]] > TimeSpan.FromSeconds(1)))
                             ends.RemoveAt(0);
                         ends.Add(from);
                     }
