@@ -201,6 +201,7 @@ namespace IMLibrary4.Tests
             }
             File.Delete(Received(Path.GetFileName(path)));
             File.Delete(Path.Combine(Application.StartupPath, "cache", info.MD5));
+            sender.CancelTransmit();
         }
     }
 }

@@ -83,6 +83,7 @@ namespace IMLibrary4.Tests
             Assert.Equal(File.ReadAllBytes(path).Take((int)cached), File.ReadAllBytes(CacheFile(sender.TFileInfo.MD5)));
             Assert.False(received || File.Exists(Path.Combine(dir, "copy.bin")));
             File.Delete(CacheFile(sender.TFileInfo.MD5));
+            sender.CancelTransmit();
         }
     }
 }

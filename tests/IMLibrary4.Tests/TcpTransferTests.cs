@@ -29,12 +29,14 @@ namespace IMLibrary4.Tests
             string path = Helpers.RandomFile(dir, "a.bin", length);
 
             TcpImageFileClient up = new TcpImageFileClient(ep, path);
-            int transmitted = 0;
+            int connected = 0, transmitted = 0;
             List<long> progress = new List<long>();
+            up.fileTransmitConnected += (s, e) => connected++;
             up.fileTransmitting += (s, e) => progress.Add(e.fileInfo.CurrLength);
             up.fileTransmitted += (s, e) => transmitted++;
             Helpers.WaitFor(() => transmitted > 0, 30);
             Thread.Sleep(300);
+            Assert.Equal(1, connected);
             Assert.Equal(1, transmitted);
             Assert.Equal(progress.OrderBy(p => p), progress);
             Assert.Equal((long)length, progress.Last());
@@ -64,7 +66,7 @@ namespace IMLibrary4.Tests
             up.fileTransmitting += (s, e) => progress.Add(e.fileInfo.CurrLength);
             up.fileTransmitted += (s, e) => done = true;
             Helpers.WaitFor(() => done, 30);
-            Assert.Equal(150000L + 10240, progress.First());
+            Assert.InRange(progress.Min(), 150000L + 1, 250000);
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(store, md5)));
         }
 

@@ -31,36 +31,20 @@ namespace IMLibrary4
         public void Start()
         {
             isCancel = false;
-            this.IsConnected = false;
             client = this.IsSend ? new TcpImageFileClient(this.ServerEP, this.TFileInfo.fullName) : new TcpImageFileClient(this.ServerEP, this.TFileInfo);
             client.fileTransmitConnected += delegate(object sender, fileTransmitEvnetArgs e)
             {
-                Connected();
+                if (!isCancel) OnFileTransmitConnected();
             };
             client.fileTransmitting += delegate(object sender, fileTransmitEvnetArgs e)
             {
-                Connected();
                 this.TFileInfo.CurrLength = e.fileInfo.CurrLength;
                 if (!isCancel) OnFileTransmitting();
             };
             client.fileTransmitted += delegate(object sender, fileTransmitEvnetArgs e)
             {
-                Connected();
                 if (!isCancel) OnFileTransmitted();
             };
-        }
-
-        /// <summary>
-        /// Passes on the connection once. The inner client connects as soon as it is made, so its
-        /// own event may come before the handlers above are added: then its first transfer event
-        /// tells of it (all of them come from its one receiving thread, in order).
-        /// </summary>
-        private void Connected()
-        {
-            if (this.IsConnected)
-                return;
-            this.IsConnected = true;
-            if (!isCancel) OnFileTransmitConnected();
         }
 
         public void CancelTransmit()

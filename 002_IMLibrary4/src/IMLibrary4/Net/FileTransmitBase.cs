@@ -13,10 +13,8 @@ namespace IMLibrary4.Net
     {
         public delegate void fileTransmitEventHandler(object sender, fileTransmitEvnetArgs e);
 
-        public event fileTransmitEventHandler fileTransmitConnected;
         public event fileTransmitEventHandler fileTransmitting;
         public event fileTransmitEventHandler fileTransmitOutTime;
-        public event fileTransmitEventHandler fileTransmitted;
         public event fileTransmitEventHandler fileTransmitBefore;
         public event fileTransmitEventHandler fileAllowResume;
         public event fileTransmitEventHandler fileElseTransmiting;
@@ -62,9 +60,48 @@ namespace IMLibrary4.Net
             this.SessionKey = tFileInfo.MD5;
         }
 
+        // The TCP clients connect in their constructors, before a caller can add handlers: a handler
+        // added after the connection or the end of the transfer is told of it at once.
+        private fileTransmitEventHandler connectedHandlers, transmittedHandlers;
+        private bool hasConnected, hasTransmitted;
+
+        public event fileTransmitEventHandler fileTransmitConnected
+        {
+            add { Add(ref connectedHandlers, value, ref hasConnected); }
+            remove { lock (this) connectedHandlers -= value; }
+        }
+
+        public event fileTransmitEventHandler fileTransmitted
+        {
+            add { Add(ref transmittedHandlers, value, ref hasTransmitted); }
+            remove { lock (this) transmittedHandlers -= value; }
+        }
+
+        private void Add(ref fileTransmitEventHandler handlers, fileTransmitEventHandler value, ref bool happened)
+        {
+            lock (this)
+            {
+                handlers += value;
+                if (!happened)
+                    return;
+            }
+            value(this, new fileTransmitEvnetArgs(this.TFileInfo));
+        }
+
+        private void Happen(ref fileTransmitEventHandler handlers, ref bool happened)
+        {
+            fileTransmitEventHandler now;
+            lock (this)
+            {
+                happened = true;
+                now = handlers;
+            }
+            Raise(now);
+        }
+
         protected void OnFileTransmitConnected()
         {
-            Raise(fileTransmitConnected);
+            Happen(ref connectedHandlers, ref hasConnected);
         }
 
         protected void OnFileTransmitting()
@@ -74,7 +111,7 @@ namespace IMLibrary4.Net
 
         protected void OnFileTransmitted()
         {
-            Raise(fileTransmitted);
+            Happen(ref transmittedHandlers, ref hasTransmitted);
         }
 
         protected void OnFileTransmitBefore()
