@@ -80,7 +80,7 @@ namespace IMLibrary4.Tests
             string path = Helpers.RandomFile(dir, Guid.NewGuid().ToString("N") + ".txt", 700000);
             p2pFileClient sender = new p2pFileClient(ep, path);
             sender.Start(true);
-            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, null));
+            p2pFileClient receiver = new p2pFileClient(ep, Helpers.InfoOf(sender, null));
             bool transmitted = false, endPoint = false;
             using (Shown shown = new Shown(ep, c => c.P2PFileTransmit = receiver))
             {
@@ -115,7 +115,7 @@ namespace IMLibrary4.Tests
             Directory.CreateDirectory("cache");
             File.WriteAllBytes(Path.Combine("cache", sender.TFileInfo.MD5), File.ReadAllBytes(path).Take(300000).ToArray());
             bool transmitted = false;
-            using (Shown shown = new Shown(ep, c => c.P2PFileTransmit = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, null))))
+            using (Shown shown = new Shown(ep, c => c.P2PFileTransmit = new p2pFileClient(ep, Helpers.InfoOf(sender, null))))
             {
                 shown.Control.fileTransmitted += s => transmitted = true;
                 Assert.Equal(new[] { "lblReceive", "lblOpenFile", "lblCancel" }, shown.VisibleLinks());
@@ -156,10 +156,10 @@ namespace IMLibrary4.Tests
             string store = Path.Combine(dir, "store");
             IPEndPoint ep = Helpers.StartServer(store);
             string path = Helpers.RandomFile(dir, Guid.NewGuid().ToString("N") + ".jpg", 200000);
-            TFileInfo info = new TcpOfflineFileClient(ep, path).TFileInfo;
-            File.Copy(path, Path.Combine(store, info.MD5));
+            TcpOfflineFileClient sender = new TcpOfflineFileClient(ep, path);
+            File.Copy(path, Path.Combine(store, sender.TFileInfo.MD5));
             bool nextTime = false, transmitted = false;
-            using (Shown shown = new Shown(ep, c => c.tcpOfflineFileClient = new TcpOfflineFileClient(ep, TcpTransferTests.InfoOf(new TcpOfflineFileClient(ep, path), null))))
+            using (Shown shown = new Shown(ep, c => c.tcpOfflineFileClient = new TcpOfflineFileClient(ep, Helpers.InfoOf(sender, null))))
             {
                 shown.Control.offlineFileNextReceive += s => nextTime = true;
                 shown.Control.fileTransmitted += s => transmitted = true;
@@ -185,7 +185,7 @@ namespace IMLibrary4.Tests
             p2pFileClient sender = new p2pFileClient(ep, path);
             sender.Start(true);
             File.Copy(path, Path.Combine(store, sender.TFileInfo.MD5));
-            TFileInfo info = TcpTransferTests.InfoOf(sender, null);
+            TFileInfo info = Helpers.InfoOf(sender, null);
             bool cancelled = false, transmitted = false;
             using (Shown shown = new Shown(ep, c => { if (offline) c.tcpOfflineFileClient = new TcpOfflineFileClient(ep, info); else c.P2PFileTransmit = new p2pFileClient(ep, info); }))
             {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using IMLibrary4.Net;
 using Stubs;
 using Xunit;
 
@@ -35,6 +36,15 @@ namespace IMLibrary4.Tests
             FileServer server = new FileServer(folder, relayOnly);
             server.Start(0);
             return new IPEndPoint(IPAddress.Loopback, server.Port);
+        }
+
+        /// <summary>
+        /// What a message tells the receiving end of the file a sender offers.
+        /// </summary>
+        public static TFileInfo InfoOf(FileTransmitBase sender, string fullName)
+        {
+            TFileInfo s = sender.TFileInfo;
+            return new TFileInfo { Name = s.Name, Length = s.Length, MD5 = s.MD5, Extension = s.Extension, fullName = fullName };
         }
 
         public static void WaitFor(Func<bool> condition, int seconds)

@@ -19,7 +19,7 @@ namespace IMLibrary4.Tests
             IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"), relayOnly);
             string path = Helpers.RandomFile(dir, "b.bin", 600000);
             p2pFileClient sender = new p2pFileClient(ep, path);
-            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            p2pFileClient receiver = new p2pFileClient(ep, Helpers.InfoOf(sender, Path.Combine(dir, "copy.bin")));
             bool sent = false, received = false, connected = false, moving = false;
             sender.fileTransmitted += (s, e) => sent = true;
             receiver.fileTransmitted += (s, e) => received = true;
@@ -50,7 +50,7 @@ namespace IMLibrary4.Tests
             byte[] expected = File.ReadAllBytes(path);
             expected[100] ^= 0xFF;
             File.WriteAllBytes(CacheFile(sender.TFileInfo.MD5), expected.Take(250000).ToArray());
-            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            p2pFileClient receiver = new p2pFileClient(ep, Helpers.InfoOf(sender, Path.Combine(dir, "copy.bin")));
             bool received = false;
             receiver.fileTransmitted += (s, e) => received = true;
             sender.Start(true);
@@ -67,7 +67,7 @@ namespace IMLibrary4.Tests
             IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"));
             string path = Helpers.RandomFile(dir, "d.bin", 4000000);
             p2pFileClient sender = new p2pFileClient(ep, path);
-            p2pFileClient receiver = new p2pFileClient(ep, TcpTransferTests.InfoOf(sender, Path.Combine(dir, "copy.bin")));
+            p2pFileClient receiver = new p2pFileClient(ep, Helpers.InfoOf(sender, Path.Combine(dir, "copy.bin")));
             long at = -1;
             bool received = false;
             receiver.fileTransmitting += (s, e) => { if (at < 0) at = e.fileInfo.CurrLength; };

@@ -12,12 +12,6 @@ namespace IMLibrary4.Tests
 {
     public class TcpTransferTests
     {
-        public static TFileInfo InfoOf(FileTransmitBase sender, string fullName)
-        {
-            TFileInfo s = sender.TFileInfo;
-            return new TFileInfo { Name = s.Name, Length = s.Length, MD5 = s.MD5, Extension = s.Extension, fullName = fullName };
-        }
-
         [Theory]
         [InlineData(500000)]
         [InlineData(300)]
@@ -42,7 +36,7 @@ namespace IMLibrary4.Tests
             Assert.Equal((long)length, progress.Last());
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(store, up.TFileInfo.MD5)));
 
-            TFileInfo info = InfoOf(up, Path.Combine(dir, "copy.bin"));
+            TFileInfo info = Helpers.InfoOf(up, Path.Combine(dir, "copy.bin"));
             TcpImageFileClient down = new TcpImageFileClient(ep, info);
             bool done = false;
             down.fileTransmitted += (s, e) => done = true;
@@ -88,7 +82,7 @@ namespace IMLibrary4.Tests
             Assert.True(connected && offline && up.IsSend);
             Assert.Equal(new[] { "alice", "bob" }, new[] { up.from, up.to });
 
-            TcpOfflineFileClient down = new TcpOfflineFileClient(ep, InfoOf(up, Path.Combine(dir, "copy.txt")));
+            TcpOfflineFileClient down = new TcpOfflineFileClient(ep, Helpers.InfoOf(up, Path.Combine(dir, "copy.txt")));
             bool downloaded = false;
             down.fileTransmitted += (s, e) => downloaded = true;
             down.Start();
