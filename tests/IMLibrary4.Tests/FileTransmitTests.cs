@@ -149,8 +149,10 @@ namespace IMLibrary4.Tests
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(store, sender.TFileInfo.MD5)));
         }
 
-        [Fact]
-        public void OfflineReceiveDownloadsOrWaitsForNextTime()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OfflineReceiveDownloadsOrWaitsForNextTime(bool cached)
         {
             string dir = Helpers.TempDir();
             string store = Path.Combine(dir, "store");
@@ -158,19 +160,26 @@ namespace IMLibrary4.Tests
             string path = Helpers.RandomFile(dir, Guid.NewGuid().ToString("N") + ".jpg", 200000);
             TcpOfflineFileClient sender = new TcpOfflineFileClient(ep, path);
             File.Copy(path, Path.Combine(store, sender.TFileInfo.MD5));
+            // A P2P download of the same file left in the cache shows the resume link instead.
+            string receive = cached ? "lblReceive" : "lblDown", cache = Path.Combine(Application.StartupPath, "cache", sender.TFileInfo.MD5);
+            Directory.SetCurrentDirectory(Application.StartupPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(cache));
+            if (cached)
+                File.WriteAllBytes(cache, new byte[100]);
             bool nextTime = false, transmitted = false;
             using (Shown shown = new Shown(ep, c => c.tcpOfflineFileClient = new TcpOfflineFileClient(ep, Helpers.InfoOf(sender, null))))
             {
                 shown.Control.offlineFileNextReceive += s => nextTime = true;
                 shown.Control.fileTransmitted += s => transmitted = true;
-                Assert.Equal(new[] { "lblDown", "lblOpenFile", "lblChangedName", "lblCancel" }, shown.VisibleLinks());
+                Assert.Equal(new[] { receive, "lblOpenFile", "lblChangedName", "lblCancel" }, shown.VisibleLinks());
                 shown.Click("lblChangedName");
                 Assert.True(nextTime);
-                shown.Click("lblDown");
+                shown.Click(receive);
                 Helpers.WaitFor(() => transmitted, 30);
             }
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Received(Path.GetFileName(path))));
             File.Delete(Received(Path.GetFileName(path)));
+            File.Delete(cache);
         }
 
         [Theory]

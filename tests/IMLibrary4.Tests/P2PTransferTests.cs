@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -11,13 +13,14 @@ namespace IMLibrary4.Tests
     public class P2PTransferTests
     {
         [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void FileGoesEndToEnd(bool relayOnly)
+        [InlineData(false, 600000)]
+        [InlineData(true, 600000)]
+        [InlineData(false, 0)]
+        public void FileGoesEndToEnd(bool relayOnly, int length)
         {
             string dir = Helpers.TempDir();
             IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"), relayOnly);
-            string path = Helpers.RandomFile(dir, "b.bin", 600000);
+            string path = Helpers.RandomFile(dir, "b.bin", length);
             p2pFileClient sender = new p2pFileClient(ep, path);
             p2pFileClient receiver = new p2pFileClient(ep, Helpers.InfoOf(sender, Path.Combine(dir, "copy.bin")));
             bool sent = false, received = false, connected = false, moving = false;
@@ -84,6 +87,34 @@ namespace IMLibrary4.Tests
             Assert.False(received || File.Exists(Path.Combine(dir, "copy.bin")));
             File.Delete(CacheFile(sender.TFileInfo.MD5));
             sender.CancelTransmit();
+        }
+
+        [Fact]
+        public void ReceiverCancelWritesNothingAfterALostPacket()
+        {
+            string dir = Helpers.TempDir();
+            IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"));
+            TFileInfo info = new TFileInfo { Name = "g.bin", Length = 3000, MD5 = Guid.NewGuid().ToString("N").ToUpper(), Extension = ".bin", fullName = Path.Combine(dir, "copy.bin") };
+            p2pFileClient receiver = new p2pFileClient(ep, info);
+            FileTransmitBase sender = new FileTransmitBase(ep, Helpers.InfoOf(receiver, null));
+            HashSet<int> acknowledged = new HashSet<int>();
+            sender.ReceiveData += (s, data) => { lock (acknowledged) acknowledged.Add(new UdpFilePacket(data).Index); };
+            receiver.Start(false);
+            sender.StartNetConnection();
+            // Packets 0 and 2 of the first block arrive, packet 1 is lost.
+            UdpFilePacket first = new UdpFilePacket { type = 201, Index = 0, Payload = Enumerable.Repeat((byte)1, 1000).ToArray() };
+            UdpFilePacket third = new UdpFilePacket { type = 201, Index = 2, Payload = Enumerable.Repeat((byte)3, 1000).ToArray() };
+            Helpers.WaitFor(() =>
+            {
+                sender.SendData(first.ToBytes());
+                sender.SendData(third.ToBytes());
+                lock (acknowledged)
+                    return acknowledged.Contains(0) && acknowledged.Contains(2);
+            }, 30);
+            receiver.CancelTransmit();
+            sender.CloseSock();
+            Assert.Equal(first.Payload, File.ReadAllBytes(CacheFile(info.MD5)));
+            File.Delete(CacheFile(info.MD5));
         }
     }
 }

@@ -17,6 +17,8 @@ namespace IMLibrary4
     {
         private SortedList<int, byte[]> SList = new SortedList<int, byte[]>();
         private int SendSortedListIndex = 0;
+        //接收方当前数据块第一个数据包的序号（上一个检查数据包的序号）
+        private int RecBlockIndex = 0;
         
         private int LastIndex = (int)DateTime.Now.Ticks;
         
@@ -180,6 +182,9 @@ namespace IMLibrary4
                         {
                             SList.Clear();
                         }
+                    FS.Close();
+                    FS.Dispose();
+                    FS = null;
                     return;
                 }
                 if (RequestLastPos + MTU > TFileInfo.Length)//读取的长度大于文件长度
@@ -199,7 +204,10 @@ namespace IMLibrary4
                 FPacket.Index = SendSortedListIndex;//序号
                 FPacket.Payload = buffer;
 
-                SList.Add(SendSortedListIndex, FPacket.ToBytes());
+                lock (SList)
+                {
+                    SList.Add(SendSortedListIndex, FPacket.ToBytes());
+                }
                 SendData(FPacket.ToBytes());
 
                 System.Threading.Thread.Sleep(sleepTime);
@@ -272,9 +280,9 @@ namespace IMLibrary4
                     Console.WriteLine("FileService检验剩余包数:" + SList.Count.ToString());
                     byte[][] keydata = new byte[0][];
                     
-                        keydata = new byte[SList.Count][];
                         lock (SList)
                         {
+                            keydata = new byte[SList.Count][];
                             SList.Values.CopyTo(keydata, 0);
                         }
                    
@@ -292,7 +300,10 @@ namespace IMLibrary4
                     if (SndCheckIsSend == false)
                     {
                         SndCheckIsSend = true;
-                        SList.Add(SendSortedListIndex, CheckPacket.Header);
+                        lock (SList)
+                        {
+                            SList.Add(SendSortedListIndex, CheckPacket.Header);
+                        }
                         SendData(CheckPacket.Header);
                         Console.WriteLine("发送检查数据包");
                         isTimer = false;
@@ -318,6 +329,7 @@ namespace IMLibrary4
                 return;
             LastIndex = _packet.Index;
             WriteFile();
+            RecBlockIndex = _packet.Index;
 
             LastIndex = (int)DateTime.Now.Ticks;
             SendData(_packet.Header);
@@ -464,11 +476,20 @@ namespace IMLibrary4
             }
             if (SList.Count > 0 && this.IsSend == false)
             {
-                WriteFile();
+                lock (SList)
+                {
+                    //只保留本数据块开头起连续收到的数据包，缺包之后的不写入缓存文件
+                    int i = 0;
+                    while (i < SList.Count && SList.Keys[i] == RecBlockIndex + i)
+                        i++;
+                    while (SList.Count > i)
+                        SList.RemoveAt(i);
+                    WriteFile();
+                }
             }
             CloseSock();
 
-            if (FS != null)
+            if (FS != null && this.IsSend == false)
             {
                 FS.Close();
                 FS.Dispose();
@@ -486,18 +507,20 @@ namespace IMLibrary4
         {
             this.TFileInfo.CurrLength = currGetPos;
             OnFileTransmitting();
-            if (IsCloseSock)
+            System.Timers.Timer t;
+            if (IsCloseSock && (t = System.Threading.Interlocked.Exchange(ref Ctmr, null)) != null)
             {
-                Ctmr.Enabled = false;
-                Ctmr.Close();
-                Ctmr.Dispose();
-                Ctmr = null;
+                t.Enabled = false;
+                t.Close();
+                t.Dispose();
                 Console.WriteLine("Receive finished, received: " + currGetPos.ToString() + " length: " + TFileInfo.Length.ToString());
                 if (File.Exists(this.TFileInfo.fullName))
                 {
                     File.Delete(this.TFileInfo.fullName);
                     System.Threading.Thread.Sleep(500);
                 }
+                if (!File.Exists(CacheFile))//空文件没有数据包，也就没有写过缓存文件
+                    File.Create(CacheFile).Close();
                 File.Move(CacheFile, this.TFileInfo.fullName);
                 OnFileTransmitted();
             }

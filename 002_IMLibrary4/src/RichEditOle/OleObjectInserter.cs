@@ -52,6 +52,7 @@ namespace RichEditOle
                 this.GetRichEditOle().InsertObject(lpreobject);
                 // Only the references this method obtained are released, and only after
                 // InsertObject has handed them to the control.
+                Marshal.Release(lpreobject.poleobj);
                 Marshal.ReleaseComObject(pLockBytes);
                 Marshal.ReleaseComObject(pOleClientSite);
                 Marshal.ReleaseComObject(pStorage);
@@ -108,6 +109,7 @@ namespace RichEditOle
                 dwUser = 0
             };
             this.GetRichEditOle().InsertObject(lpreobject);
+            Marshal.Release(lpreobject.poleobj);
             Marshal.ReleaseComObject(pLockBytes);
             Marshal.ReleaseComObject(pOleClientSite);
             Marshal.ReleaseComObject(pStorage);
@@ -142,8 +144,10 @@ namespace RichEditOle
                 dwFlags = 2,
                 dwUser = (uint) tag
             };
-            // pOleObj is not released here because the caller passed it in and still owns it.
+            // pOleObj is not released here because the caller passed it in and still owns it; only
+            // the reference GetIUnknownForObject added for poleobj is.
             this.GetRichEditOle().InsertObject(lpreobject);
+            Marshal.Release(lpreobject.poleobj);
             Marshal.ReleaseComObject(pLockBytes);
             Marshal.ReleaseComObject(pOleClientSite);
             Marshal.ReleaseComObject(pStorage);

@@ -56,10 +56,10 @@ namespace IMLibrary4.Controls
             {
                 _tcpOfflineFileClient = value;
 
-                _tcpOfflineFileClient.from = _from;
-                _tcpOfflineFileClient.to = _to;
                 if (value != null)
                 {
+                    _tcpOfflineFileClient.from = _from;
+                    _tcpOfflineFileClient.to = _to;
                     this.TFileInfo = value.TFileInfo;
                     this.lblSize.Text = value.TFileInfo.LengthStr;
                     this.lblName.Text = value.TFileInfo.Name;
@@ -232,7 +232,7 @@ namespace IMLibrary4.Controls
                 {
                     return;
                 }
-                this.pgbTransmit.Value = Convert.ToInt32((decimal)fileinfo.CurrLength / (decimal)fileinfo.Length * (decimal)100);
+                this.pgbTransmit.Value = fileinfo.Length == 0 ? 100 : Convert.ToInt32((decimal)fileinfo.CurrLength / (decimal)fileinfo.Length * (decimal)100);
                 this.lblSize.Text = Calculate.GetSizeStr(fileinfo.CurrLength) + "/" + fileinfo.LengthStr;
             }
             else if (State == TransmitState.Connected)
@@ -365,6 +365,11 @@ namespace IMLibrary4.Controls
         /// <param name="e"></param>
         private void lblReceive_Click(object sender, EventArgs e)
         {
+            if (_isFolder)
+            {
+                lblDown_Click(sender, e);
+                return;
+            }
             this.lblOpenFile.Visible = false;
             this.lblDown.Visible = false;
             this.lblReceive.Visible = false;
@@ -394,14 +399,21 @@ namespace IMLibrary4.Controls
         #region Dispose
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (this.components != null))
+            if (disposing)
             {
                 if (this.P2PFileTransmit != null)
                 {
+                    this.P2PFileTransmit.CancelTransmit();
                     this.P2PFileTransmit.Dispose();
                     this.P2PFileTransmit = null;
                 }
-                this.components.Dispose();
+                if (this.tcpOfflineFileClient != null)
+                {
+                    this.tcpOfflineFileClient.CancelTransmit();
+                    this.tcpOfflineFileClient = null;
+                }
+                if (this.components != null)
+                    this.components.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -22,10 +22,16 @@ namespace IMLibrary4.IO
                 data = new byte[info.Length];
                 // FileShare.Read lets other readers open the file while it is loaded.
                 FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-                stream.Seek(0L, SeekOrigin.Begin);
-                stream.Read(data, 0, data.Length);
-                stream.Close();
-                stream.Dispose();
+                try
+                {
+                    stream.Seek(0L, SeekOrigin.Begin);
+                    stream.Read(data, 0, data.Length);
+                }
+                finally
+                {
+                    stream.Close();
+                    stream.Dispose();
+                }
             }
             return data;
         }
@@ -36,9 +42,15 @@ namespace IMLibrary4.IO
             // FileMode.Append creates the file if it is missing, and otherwise adds to its end.
             // Existing content is never overwritten.
             FileStream stream = new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.Read);
-            stream.Write(data, 0, data.Length);
-            stream.Close();
-            stream.Dispose();
+            try
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            finally
+            {
+                stream.Close();
+                stream.Dispose();
+            }
             return true;
         }
     }

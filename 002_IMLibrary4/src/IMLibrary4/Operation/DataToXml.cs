@@ -25,7 +25,7 @@ namespace IMLibrary4.Operation
             try
             {
                 ws = new MemoryStream();
-                xmlWriter = new XmlTextWriter(ws, Encoding.Unicode);
+                xmlWriter = new XmlTextWriter(ws, new UnicodeEncoding(false, false));
                 dt.WriteXml(xmlWriter);
                 // The stream length is cast to int, so the output must stay under 2 GB.
                 int count = (int) ws.Length;

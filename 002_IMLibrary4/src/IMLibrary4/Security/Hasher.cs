@@ -40,7 +40,6 @@ namespace IMLibrary4.Security
             try {
                 oFileStream = GetHashFS(pathName);
                 arrbytHashValue = sha1.ComputeHash(oFileStream);
-                oFileStream.Close();
 
                 strHashData = System.BitConverter.ToString(arrbytHashValue);
 
@@ -48,6 +47,11 @@ namespace IMLibrary4.Security
 
                 strResult = strHashData;
             } catch { }
+            finally
+            {
+                if (oFileStream != null)
+                    oFileStream.Close();
+            }
             return strResult;
         }
         /// <summary>
@@ -71,7 +75,6 @@ namespace IMLibrary4.Security
                 oFileStream = GetHashFS(pathName);
 
                 arrbytHashValue = md5Hasher.ComputeHash(oFileStream);
-                oFileStream.Close();
 
                 strHashData = System.BitConverter.ToString(arrbytHashValue);
 
@@ -80,6 +83,11 @@ namespace IMLibrary4.Security
                 strResult =strHashData;
             }
             catch { }
+            finally
+            {
+                if (oFileStream != null)
+                    oFileStream.Close();
+            }
 
             return strResult;
         }
