@@ -161,9 +161,8 @@ namespace IMLibrary4.Tests
             TcpOfflineFileClient sender = new TcpOfflineFileClient(ep, path);
             File.Copy(path, Path.Combine(store, sender.TFileInfo.MD5));
             // A P2P download of the same file left in the cache shows the resume link instead.
-            string receive = cached ? "lblReceive" : "lblDown", cache = Path.Combine(Application.StartupPath, "cache", sender.TFileInfo.MD5);
+            string receive = cached ? "lblReceive" : "lblDown", cache = P2PTransferTests.CacheFile(sender.TFileInfo.MD5);
             Directory.SetCurrentDirectory(Application.StartupPath);
-            Directory.CreateDirectory(Path.GetDirectoryName(cache));
             if (cached)
                 File.WriteAllBytes(cache, new byte[100]);
             bool nextTime = false, transmitted = false;

@@ -36,7 +36,7 @@ namespace IMLibrary4.Tests
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(dir, "copy.bin")));
         }
 
-        static string CacheFile(string md5)
+        internal static string CacheFile(string md5)
         {
             string cache = Path.Combine(Application.StartupPath, "cache");
             Directory.CreateDirectory(cache);
