@@ -13,7 +13,6 @@ namespace PropertyGirdBaseObject
         [MethodImpl(MethodImplOptions.NoInlining)]
         public showText(string str)
         {
-            this.text = "";
             this.text = str;
         }
 

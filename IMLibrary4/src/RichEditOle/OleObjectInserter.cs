@@ -35,7 +35,7 @@ namespace RichEditOle
                 NativeMethods.CreateILockBytesOnHGlobal(IntPtr.Zero, true, out pLockBytes);
                 // 0x1012 is STGM_CREATE | STGM_READWRITE | STGM_SHARE_EXCLUSIVE. This is an
                 // in-memory compound storage that holds the embedded object's data.
-                NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, (uint) 0x1012, 0, out pStorage);
+                NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, 0x1012, 0, out pStorage);
                 this.GetRichEditOle().GetClientSite(out pOleClientSite);
                 // A control goes in at the caret, and dwUser 1 marks it. Files get 0, and
                 // InsertOleObject uses the caller's tag.
@@ -66,7 +66,7 @@ namespace RichEditOle
             IStorage pStorage;
             IOleClientSite pOleClientSite;
             NativeMethods.CreateILockBytesOnHGlobal(IntPtr.Zero, true, out pLockBytes);
-            NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, (uint) 0x1012, 0, out pStorage);
+            NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, 0x1012, 0, out pStorage);
             this.GetRichEditOle().GetClientSite(out pOleClientSite);
             object pObj = null;
             FORMATETC lpformatetc = new FORMATETC {
@@ -78,11 +78,11 @@ namespace RichEditOle
             };
             // Both GUIDs come from the resource string table, and GetString must return a valid
             // GUID string for each.
-            Guid gUID = new Guid(ResourceStrings.StringTable.GetString(0x7ce));
+            Guid riid = new Guid(ResourceStrings.StringTable.GetString(0x7ce));
             Guid rclsid = new Guid(ResourceStrings.StringTable.GetString(0x81e));
             // Render option 1 is OLERENDER_DRAW, so the object keeps a cached picture to display
             // in the text.
-            NativeMethods.OleCreateFromFile(ref rclsid, fName, ref gUID, (uint) 1, ref lpformatetc, pOleClientSite, pStorage, out pObj);
+            NativeMethods.OleCreateFromFile(ref rclsid, fName, ref riid, 1, ref lpformatetc, pOleClientSite, pStorage, out pObj);
             // A file OLE cannot embed gives no object. The storage and site are released, and
             // nothing is inserted.
             if (pObj == null)
@@ -118,7 +118,7 @@ namespace RichEditOle
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IMLibrary4.REOBJECT InsertOleObject(IOleObject pOleObj, int tag)
+        public REOBJECT InsertOleObject(IOleObject pOleObj, int tag)
         {
             // A null object gives a null result, and nothing is allocated.
             if (pOleObj == null)
@@ -129,7 +129,7 @@ namespace RichEditOle
             IStorage pStorage;
             IOleClientSite pOleClientSite;
             NativeMethods.CreateILockBytesOnHGlobal(IntPtr.Zero, true, out pLockBytes);
-            NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, (uint) 0x1012, 0, out pStorage);
+            NativeMethods.StgCreateDocfileOnILockBytes(pLockBytes, 0x1012, 0, out pStorage);
             this.GetRichEditOle().GetClientSite(out pOleClientSite);
             Guid pClsid = new Guid();
             pOleObj.GetUserClassID(ref pClsid);
@@ -169,8 +169,7 @@ namespace RichEditOle
         {
             // GetObjectSize needs sizel filled in, so the descriptor should come from GetObject.
             Point clientPos = this.richTextBox.GetPositionFromCharIndex(reobject.cp);
-            Size size2 = this.GetObjectSize(reobject);
-            Rectangle rect = new Rectangle(clientPos, size2);
+            Rectangle rect = new Rectangle(clientPos, this.GetObjectSize(reobject));
             this.richTextBox.Invalidate(rect, false);
         }
 
@@ -192,7 +191,7 @@ namespace RichEditOle
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Size GetObjectSize(IMLibrary4.REOBJECT reobject)
+        private Size GetObjectSize(REOBJECT reobject)
         {
             using (Graphics graphics = Graphics.FromHwnd(this.richTextBox.Handle))
             {

@@ -67,16 +67,16 @@ namespace IMLibrary4.Controls
                     _isFolder = true;
                     if (this.isSend)
                     {
-                        this.icon = FileIcon.GetFileIcon((value as TcpOfflineFileClient).TFileInfo.fullName).ToBitmap();
+                        this.icon = FileIcon.GetFileIcon(value.TFileInfo.fullName).ToBitmap();
                     }
                     else
                     {
-                        this.icon = FileIcon.GetFileIcon((value as TcpOfflineFileClient).TFileInfo.Extension).ToBitmap();
+                        this.icon = FileIcon.GetFileIcon(value.TFileInfo.Extension).ToBitmap();
                     }
                     _OfflineFileEvent(value);
                     if (!this.isSend)
                     {
-                        if (System.IO.File.Exists(".\\" + LanguageConfig.UcLanguage.FileTransmit_lblDownPath + (value as TcpOfflineFileClient).TFileInfo.MD5))
+                        if (System.IO.File.Exists(".\\" + LanguageConfig.UcLanguage.FileTransmit_lblDownPath + value.TFileInfo.MD5))
                         {
                             this.lblDown.Visible = false;
                             this.lblReceive.Visible = true;
@@ -163,8 +163,6 @@ namespace IMLibrary4.Controls
         public FileTransmit(string from, string to,IPEndPoint offlineFileServerEP)
         {
             InitializeComponent();
-            _from = "";
-            _to = "";            
             _from = from;
             _to = to;
             _offlineFileServerEP = offlineFileServerEP;
@@ -217,8 +215,7 @@ namespace IMLibrary4.Controls
         /// <param name="fileinfo"></param>
         private void SetTransmitState(TransmitState State, TFileInfo fileinfo)
         {
-            StateChangedHandler delegate1 = new StateChangedHandler(SetState);
-            this.Invoke(delegate1, State, fileinfo);
+            this.Invoke(new StateChangedHandler(SetState), State, fileinfo);
         }
         /// <summary>
         /// 设置界面状态
@@ -232,7 +229,7 @@ namespace IMLibrary4.Controls
                 {
                     return;
                 }
-                this.pgbTransmit.Value = fileinfo.Length == 0 ? 100 : Convert.ToInt32((decimal)fileinfo.CurrLength / (decimal)fileinfo.Length * (decimal)100);
+                this.pgbTransmit.Value = fileinfo.Length == 0 ? 100 : Convert.ToInt32((decimal)fileinfo.CurrLength / fileinfo.Length * 100);
                 this.lblSize.Text = Calculate.GetSizeStr(fileinfo.CurrLength) + "/" + fileinfo.LengthStr;
             }
             else if (State == TransmitState.Connected)
