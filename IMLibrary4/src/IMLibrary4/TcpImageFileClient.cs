@@ -72,42 +72,37 @@ namespace IMLibrary4
 
             this.tcpClient.Connect(this.ServerEP.Address.ToString(), this.ServerEP.Port);
 
-            System.Timers.Timer timer = null;
-
-            if (timer == null)
+            int count = 0;
+            System.Timers.Timer timer = new System.Timers.Timer();
+            // Retries every 3000 ms. Attempts run at count 0, 1 and 2, so the timer gives up
+            // about 12 s after the first connect if none succeeds.
+            timer.Interval = 3000;
+            timer.Enabled = true;
+            timer.Elapsed += (object sender, System.Timers.ElapsedEventArgs e) =>
             {
-                int count = 0;
-                timer = new System.Timers.Timer();
-                // Retries every 3000 ms. Attempts run at count 0, 1 and 2, so the timer gives up
-                // about 12 s after the first connect if none succeeds.
-                timer.Interval = 3000;
-                timer.Enabled = true;
-                timer.Elapsed += (object sender, System.Timers.ElapsedEventArgs e) =>
+                // Stops the timer once any attempt has connected.
+                if (this.IsConnected)
                 {
-                    // Stops the timer once any attempt has connected.
-                    if (this.IsConnected)
+                    timer.Enabled = false;
+                    timer = null;
+                }
+                else
+                {
+                    if (count < 3)
                     {
-                        timer.Enabled = false;
-                        timer = null;
+                        this.tcpClient.Connect(this.ServerEP.Address.ToString(), this.ServerEP.Port);
+                        Console.WriteLine("Reconnect Count: " + count);
                     }
                     else
                     {
-                        if (count < 3)
-                        {
-                            this.tcpClient.Connect(this.ServerEP.Address.ToString(), this.ServerEP.Port);
-                            Console.WriteLine("Reconnect Count: " + count);
-                        }
-                        else if (count >= 3)
-                        {
-                            Console.WriteLine("Reconnect Failed.");
-                            timer.Enabled = false;
-                            timer = null;
-                        }
+                        Console.WriteLine("Reconnect Failed.");
+                        timer.Enabled = false;
+                        timer = null;
                     }
-                    // The count also advances on the tick that stops the timer.
-                    count++;
-                };
-            }
+                }
+                // The count also advances on the tick that stops the timer.
+                count++;
+            };
         }
 
         /// <summary>
