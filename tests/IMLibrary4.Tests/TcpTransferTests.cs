@@ -66,8 +66,10 @@ namespace IMLibrary4.Tests
             Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(Path.Combine(store, md5)));
         }
 
-        [Fact]
-        public void OfflineFileGoesUpAndComesDown()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OfflineFileGoesUpAndComesDown(bool olderFileAtTarget)
         {
             string dir = Helpers.TempDir();
             IPEndPoint ep = Helpers.StartServer(Path.Combine(dir, "store"));
@@ -84,6 +86,8 @@ namespace IMLibrary4.Tests
             Assert.True(connected && offline && up.IsSend);
             Assert.Equal(new[] { "alice", "bob" }, new[] { up.from, up.to });
 
+            if (olderFileAtTarget)
+                File.WriteAllText(Path.Combine(dir, "copy.txt"), "an older copy.txt");
             TcpOfflineFileClient down = new TcpOfflineFileClient(ep, Helpers.InfoOf(up, Path.Combine(dir, "copy.txt")));
             bool downloaded = false;
             down.fileTransmitted += (s, e) => downloaded = true;

@@ -45,6 +45,9 @@ namespace IMLibrary4
         {
             // Same chunk limit as the other constructor.
             this.mtu = 10240;
+            // Blocks are appended to the target, so a download starts without a file already there.
+            if (File.Exists(tFileInfo.fullName))
+                File.Delete(tFileInfo.fullName);
             this.InitializeConnect();
         }
 
